@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Serializable so saved car placement keeps id, park place and road state.
+/// </summary>
+[System.Serializable]
+public class CarInfo
+{
+    public int id;
+    public int placeNo;
+    public bool onRoad ;
+}
