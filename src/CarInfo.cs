@@ -9,4 +9,11 @@ public class CarInfo
     public int id;
     public int placeNo;
     public bool onRoad ;
+
+    public void CopyInfo(CarInfo other)
+    {
+        id = other.id;
+        placeNo = other.placeNo;
+        onRoad = other.onRoad;
+    }
 }
