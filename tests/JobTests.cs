@@ -46,13 +46,14 @@ public class JobTests
     [Fact]
     public void Job04_MergesEqualCarsOnly()
     {
-        Host host = Game.Saved(new[] { "1_0", "1_0", "3_0" });
-        host.Run("drag 1 0");
-        Assert.Equal((2, 0, 1), (host.Car(0), host.Car(1), GameManager.instance.LevelCurrentValue));
+        Host host = Game.Saved(new[] { "3_0", "1_0", "1_0" });
+        host.Run("drag 2 1");
+        Assert.Equal((2, 0, 1), (host.Car(1), host.Car(2), GameManager.instance.LevelCurrentValue));
         Assert.True(host.scene.newCarPopup.activeSelf);
         Assert.Equal("car 2", ui.newCar.sprite.name);
-        host.Run("drag 0 2");
-        Assert.Equal((2, 3), (host.Car(0), host.Car(2)));
+        host.Run("drag 1 0", "pause");
+        Assert.Equal((3, 2), (host.Car(0), host.Car(1)));
+        Assert.StartsWith("3_0#2_0#0_0#", GameManager.instance.MyCarListString);
     }
 
     [Fact]
