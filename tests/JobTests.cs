@@ -283,7 +283,8 @@ public class JobTests
     {
         Host host = null;
         Assert.Contains("facebook: app activated", Game.Printed(() => host = Game.Saved(new string[0])));
-        Assert.Contains("facebook: app activated", Game.Printed(() => host.Run("pause", "resume")));
+        Assert.DoesNotContain("facebook: app activated", Game.Printed(() => host.Run("pause")));
+        Assert.Contains("facebook: app activated", Game.Printed(() => host.Run("resume")));
         Vector3 point = NewPathManager.instance.getPositionByIndex(13);
         Assert.Equal((2.5f, 2.8f), (point.x, point.y));
     }
