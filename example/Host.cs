@@ -250,13 +250,19 @@ public class Host
         if (ui.buyCarPanel.activeSelf)
         {
             screen.AppendLine("shop, money " + ui.carBuyCurrentGoldText.text + ":");
+            string locked = string.Empty;
             foreach (BuyItem item in UnityEngine.Object.FindObjectsOfType<BuyItem>())
             {
-                if (item.gameObject.activeInHierarchy)
+                if (item.gameObject.activeInHierarchy && item.coinCountTxt.text == string.Empty)
                 {
-                    screen.AppendLine($"  {item.ID}: {item.carImgBig.sprite.name} {(item.coinCountTxt.text == string.Empty ? "locked" : item.coinCountTxt.text)} ({Shade(item.buyBtnImage)})" + (item.freeBuyImage.gameObject.activeSelf ? " [free]" : string.Empty));
+                    locked += " " + item.ID;
+                }
+                else if (item.gameObject.activeInHierarchy)
+                {
+                    screen.AppendLine($"  {item.ID}: {item.carImgBig.sprite.name} {item.coinCountTxt.text} ({Shade(item.buyBtnImage)})" + (item.freeBuyImage.gameObject.activeSelf ? " [free]" : string.Empty));
                 }
             }
+            screen.AppendLine("  locked, no price:" + locked);
         }
         if (ui.firstStep_FingerImage.gameObject.activeInHierarchy)
         {

@@ -20,7 +20,7 @@ namespace Facebook.Unity
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
-            string shown = "facebook: event " + logEvent;
+            string shown = "facebook: event " + logEvent + (valueToSum == null ? string.Empty : " value=" + valueToSum);
             foreach (var pair in parameters ?? new Dictionary<string, object>())
             {
                 shown += " " + pair.Key + "=" + pair.Value;
