@@ -1,6 +1,5 @@
 // Stand-in for the Dreamteck.Splines spline package: a closed loop through the points that the
 // scene sets, and a follower that drives its object round it at its speed.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Dreamteck.Splines
@@ -35,25 +34,32 @@ namespace Dreamteck.Splines
             return result;
         }
 
-        /// <summary>The world position at a fraction of the closed loop's length, by straight segments.</summary>
-        internal Vector3 Evaluate(double percent, out float length)
+        /// <summary>The closed loop's length in world units.</summary>
+        internal float Length()
         {
             SplinePoint[] world = GetPoints();
-            var segments = new List<float>();
-            length = 0;
+            float length = 0;
             for (int i = 0; i < world.Length; i++)
             {
-                segments.Add(Vector3.Distance(world[i].position, world[(i + 1) % world.Length].position));
-                length += segments[i];
+                length += Vector3.Distance(world[i].position, world[(i + 1) % world.Length].position);
             }
-            float distance = (float)(percent * length);
+            return length;
+        }
+
+        /// <summary>The world position at a fraction of the closed loop's length, by straight segments.</summary>
+        internal Vector3 Evaluate(double percent)
+        {
+            SplinePoint[] world = GetPoints();
+            float distance = (float)(percent * Length());
             for (int i = 0; i < world.Length; i++)
             {
-                if (distance <= segments[i] || i == world.Length - 1)
+                Vector3 from = world[i].position, to = world[(i + 1) % world.Length].position;
+                float segment = Vector3.Distance(from, to);
+                if (distance <= segment || i == world.Length - 1)
                 {
-                    return Vector3.Lerp(world[i].position, world[(i + 1) % world.Length].position, segments[i] > 0 ? distance / segments[i] : 0);
+                    return Vector3.Lerp(from, to, segment > 0 ? distance / segment : 0);
                 }
-                distance -= segments[i];
+                distance -= segment;
             }
             return transform.position;
         }
@@ -71,7 +77,7 @@ namespace Dreamteck.Splines
             percent = newPercent;
             if (computer != null)
             {
-                transform.position = computer.Evaluate(percent, out _);
+                transform.position = computer.Evaluate(percent);
             }
         }
 
@@ -81,9 +87,8 @@ namespace Dreamteck.Splines
             {
                 return;
             }
-            computer.Evaluate(percent, out float length);
-            percent = (percent + followSpeed * Time.deltaTime / length) % 1;
-            transform.position = computer.Evaluate(percent, out _);
+            percent = (percent + followSpeed * Time.deltaTime / computer.Length()) % 1;
+            transform.position = computer.Evaluate(percent);
         }
     }
 }

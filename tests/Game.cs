@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -36,11 +37,12 @@ public static class Game
     /// <summary>A saved game past the tutorial with these "id_onRoad" entries in slots 0, 1, ...</summary>
     public static Host Saved(string[] cars, params (string, object)[] prefs)
     {
-        string list = string.Join("#", cars);
-        for (int i = cars.Length; i < 20; i++)
+        var slots = new List<string>(cars);
+        while (slots.Count < 20)
         {
-            list += (list == string.Empty ? "" : "#") + "0_0";
+            slots.Add("0_0");
         }
+        string list = string.Join("#", slots);
         var all = new (string, object)[prefs.Length + 2];
         prefs.CopyTo(all, 0);
         all[prefs.Length] = ("isTutorialCompleted", 1);

@@ -59,7 +59,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main => FindObjectsOfType<Camera>().Length > 0 ? FindObjectsOfType<Camera>()[0] : null;
+        public static Camera main => System.Linq.Enumerable.FirstOrDefault(FindObjectsOfType<Camera>());
 
         public Vector3 ScreenToWorldPoint(Vector3 position) => position + transform.position;
     }
