@@ -24,9 +24,9 @@ public class Scene
 
     static readonly Vector3[] roadPoints =
     {
-        new Vector3(2.114799f, -1.5f), new Vector3(2.114799f, 0.2350065f), new Vector3(2.114799f, 2f),
-        new Vector3(2.5f, 2.8f), new Vector3(3.3f, 2.8f), new Vector3(3.7f, 2f), new Vector3(3.7f, 0.2f),
-        new Vector3(3.7f, -1.5f), new Vector3(3.3f, -2.3f), new Vector3(2.5f, -2.3f)
+        new Vector3(2.114799f, -1.5f), new Vector3(2.114799f, 0.2350065f), new Vector3(2.114799f, 4.4f),
+        new Vector3(2.5f, 5.2f), new Vector3(5.4f, 5.2f), new Vector3(5.8f, 4.4f), new Vector3(5.8f, 0.2f),
+        new Vector3(5.8f, -3.2f), new Vector3(5.4f, -4f), new Vector3(2.5f, -4f)
     };
 
     /// <summary>Clears any old scene, then builds and activates a new one for a build with that package id.</summary>

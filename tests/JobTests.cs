@@ -87,7 +87,7 @@ public class JobTests
         host.Run("drag 0 road");
         Assert.Equal(1050, Game.Money);
         Assert.True(ui.goldParticles[0].isPlaying);
-        host.Run("wait 3");
+        host.Run("wait 6");
         Assert.Equal(1100, Game.Money);
         Assert.Equal("1.1K", ui.moneyText.text);
     }
@@ -225,7 +225,7 @@ public class JobTests
         Assert.True(finger.activeSelf);
         host.Run("drag 1 0", "drag 0 road");
         Assert.True(host.scene.slots[0].carInfo.onRoad);
-        host.Run("wait 3");
+        host.Run("wait 6");
         Assert.True(finger.activeSelf);
         Assert.Equal(host.scene.slots[0].transform.position + new Vector3(0, -.5f, 0), finger.transform.position);
         host.Run("tap 0");
@@ -286,6 +286,6 @@ public class JobTests
         Assert.DoesNotContain("facebook: app activated", Game.Printed(() => host.Run("pause")));
         Assert.Contains("facebook: app activated", Game.Printed(() => host.Run("resume")));
         Vector3 point = NewPathManager.instance.getPositionByIndex(13);
-        Assert.Equal((2.5f, 2.8f), (point.x, point.y));
+        Assert.Equal((2.5f, 5.2f), (point.x, point.y));
     }
 }
