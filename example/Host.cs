@@ -63,6 +63,10 @@ public class Host
                 case "speed":
                     note = Press(scene.speedButton, "2x speed", adController.current.ShowIncentivizedAd2XSpeed);
                     break;
+                case "skip":
+                    Heyzap.HZIncentivizedAd.closeNextBeforeEnd = true;
+                    note = "the next rewarded video will be closed before its end";
+                    break;
                 case "collect":
                     note = ui.collectButton.interactable ? Press(ui.collectButton.gameObject, "collect", () => ui.collectPrize(1)) : "the collect button is not ready: nothing happens";
                     break;

@@ -274,8 +274,7 @@ public class GameManager : MonoBehaviour
         LevelCurrentValue++;
 
 
-        // Computed before the level increase, so the level-up UI update below shows the target of
-        // the old level.
+        // Computed before the level increase; the level-up UI update below asks for the new level's.
         int completeValueForLvl = FormulaManager.instance.getCompleteValueForLevel();
         UIManager.instance.updateLevelTextAndImage(Level, LevelCurrentValue, completeValueForLvl);
 
@@ -293,7 +292,7 @@ public class GameManager : MonoBehaviour
             UIManager.instance.updateOnRoadRatioTexts(numberOfCarOnRoad, LevelDivider);
 
             UIManager.instance.Invoke("showNewLevelPopup", 0.1f);
-            UIManager.instance.updateLevelTextAndImage(Level, LevelCurrentValue, completeValueForLvl);
+            UIManager.instance.updateLevelTextAndImage(Level, LevelCurrentValue, FormulaManager.instance.getCompleteValueForLevel());
 
             AddNewParkArea();
 

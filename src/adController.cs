@@ -76,13 +76,14 @@ public class adController : MonoBehaviour
         HZIncentivizedAd.AdDisplayListener listener2 = delegate (string adState, string adTag)
         {
             // The reward runs only on a completed view; an incomplete view leaves adSuccess set
-            // until the next request replaces it.
+            // until the next request replaces it, and fetches the next video.
             if (adState.Equals("incentivized_result_complete"))
             {
                 onIncentivizedAdSuccess();
             }
             if (adState.Equals("incentivized_result_incomplete"))
             {
+                fetchIncentivizedAd();
             }
             if (adState.Equals("available"))
             {

@@ -1,5 +1,6 @@
 // Stand-in for the Heyzap ad SDK: no real ads. The interstitial is ready once the SDK starts; a
-// rewarded video is ready after Fetch and plays to its end when shown; the banner is printed.
+// rewarded video is ready after Fetch and plays to its end when shown, unless the player is to
+// close it first; the banner is printed.
 using System;
 
 namespace Heyzap
@@ -23,6 +24,9 @@ namespace Heyzap
         static AdDisplayListener listener;
         internal static bool ready;
 
+        /// <summary>Set by the player's input: the next video shown is closed before its end.</summary>
+        public static bool closeNextBeforeEnd;
+
         public static void SetDisplayListener(AdDisplayListener newListener) => listener = newListener;
 
         public static void Fetch()
@@ -33,7 +37,7 @@ namespace Heyzap
 
         public static bool IsAvailable() => ready;
 
-        /// <summary>Plays the ready video to its end; the next one needs a new Fetch.</summary>
+        /// <summary>Plays the ready video to its end, or until the player closes it; the next one needs a new Fetch.</summary>
         public static void Show()
         {
             if (!ready)
@@ -41,8 +45,10 @@ namespace Heyzap
                 return;
             }
             ready = false;
-            Console.WriteLine("ads: rewarded video played to its end");
-            listener?.Invoke("incentivized_result_complete", null);
+            bool closed = closeNextBeforeEnd;
+            closeNextBeforeEnd = false;
+            Console.WriteLine(closed ? "ads: rewarded video closed before its end" : "ads: rewarded video played to its end");
+            listener?.Invoke(closed ? "incentivized_result_incomplete" : "incentivized_result_complete", null);
         }
     }
 

@@ -146,6 +146,8 @@ public class JobTests
         var follower = UnityEngine.Object.FindObjectsOfType<Dreamteck.Splines.SplineFollower>();
         Func<float> speed = () => Array.Find(follower, f => f.gameObject.activeInHierarchy).followSpeed;
         Assert.Equal(("85", 5.25f), (ui.perRoundEarningText.text, speed()));
+        host.Run("skip", "speed", "wait 5");
+        Assert.Equal(("85", 5.25f, true), (ui.perRoundEarningText.text, speed(), host.scene.speedButton.activeSelf));
         host.Run("speed");
         Assert.Equal(("171", 10.5f, "2:29"), (ui.perRoundEarningText.text, speed(), ui.timerTxt.text));
         host.Run("wait 149");
