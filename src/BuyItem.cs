@@ -48,7 +48,6 @@ public class BuyItem : MonoBehaviour
 
     public void clickedToBuy()
     {
-        double x = FormulaManager.instance.getCarBuyValue(1);
         // Uses the price cached by updateBuyItemState; it is 0 until that has run once.
         if (GameManager.instance.getMoney() >= amountRequiredToBuy && PlayerPrefs.GetInt("maxMergedLevel") - 4 >= ID)
         {

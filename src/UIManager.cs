@@ -195,8 +195,7 @@ public class UIManager : MonoBehaviour
 
         // Fill ratio in 0..1 when the inner value stays within the max; for example, 3 of 12 gives
         // 0.25. A max of zero yields infinity or NaN.
-        float tempValue = (float)((float)currentLevelInnerValue / (float)currentLevelMaxValue);
-        levelProgressBarImage.fillAmount = tempValue;
+        levelProgressBarImage.fillAmount = (float)currentLevelInnerValue / currentLevelMaxValue;
     }
 
     public void PlayGoldParticle()

@@ -273,8 +273,7 @@ public class adController : MonoBehaviour
     }
     public void reCheckButtonStates()
     {
-        bool IsAvailable = HZIncentivizedAd.IsAvailable();
-        ChangeButtonStatus(IsAvailable);
+        ChangeButtonStatus(HZIncentivizedAd.IsAvailable());
     }
 
 
