@@ -118,9 +118,9 @@ public class GameManager : MonoBehaviour
         string[] myCarList = MyCarListString.Split('#');
         for (int i = 0; i < myCarList.Length; i++)
         {
-            string CiStirng = myCarList[i];
+            string ciString = myCarList[i];
             CarInfo ci = new CarInfo();
-            string[] CarDatas = CiStirng.Split('_');
+            string[] CarDatas = ciString.Split('_');
             ci.id = int.Parse(CarDatas[0]);
             // The slot number comes from the entry's position, not from any stored field.
             ci.placeNo = i;

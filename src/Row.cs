@@ -44,15 +44,15 @@ public class Row : MonoBehaviour
         }
         // Fewer items make the row larger; for example 2 of 4 slots with activeCount 5 gives scale
         // 1.1, capped at 1.65.
-        float rowScale = rowItems.Count - itemCount;
-        float donatePercent = rowScale / itemCount;
+        float hiddenItemCount = rowItems.Count - itemCount;
+        float scale = hiddenItemCount / itemCount;
 
         //to be more adaptive screenSize
-        donatePercent *= (0.1f + ((5 - GridManager.instance.activeCount) * 0.15f));
+        scale *= (0.1f + ((5 - GridManager.instance.activeCount) * 0.15f));
 
-        donatePercent = donatePercent + 1;
-        donatePercent = Mathf.Clamp(donatePercent, 1, 1.65f);          
-        transform.localScale =new Vector3(donatePercent,donatePercent,1);
+        scale = scale + 1;
+        scale = Mathf.Clamp(scale, 1, 1.65f);          
+        transform.localScale =new Vector3(scale,scale,1);
         
         // Items are placed at -distance times (n-1), (n-3) and so on; with 3 items the offsets are
         // -2d, 0 and 2d, so the row is centred.

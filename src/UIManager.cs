@@ -78,16 +78,16 @@ public class UIManager : MonoBehaviour
     {
         // Money is formatted once here; later changes arrive through updateMoneyText, which keeps
         // both money labels in sync.
-        double temp = GameManager.instance.MyMoneyInMemory;
-        moneyText.text = temp.ToSymbol();
+        double money = GameManager.instance.MyMoneyInMemory;
+        moneyText.text = money.ToSymbol();
         carBuyCurrentGoldText.text = moneyText.text;
 
-        double tempBuyValue = FormulaManager.instance.getCarBuyValue(1);
+        double basicCarBuyValue = FormulaManager.instance.getCarBuyValue(1);
 
-        newBasicCarBuyText.text = tempBuyValue.ToSymbol();
+        newBasicCarBuyText.text = basicCarBuyValue.ToSymbol();
 
         // The basic-car button looks enabled only when current money covers the grade 1 price.
-        enableDisableNewBasicCarImage(temp >= tempBuyValue);
+        enableDisableNewBasicCarImage(money >= basicCarBuyValue);
 
 
         buyItemList = new List<BuyItem>();
@@ -95,12 +95,12 @@ public class UIManager : MonoBehaviour
         // GetCarSprite.
         for (int i = 0; i < 20; i++)
         {
-            GameObject temp1 = Instantiate(buyItemPrefab);
-            temp1.transform.SetParent(buyItemGridParent);
-            temp1.transform.localScale = Vector2.one;
-            BuyItem tempbuyItem = temp1.GetComponent<BuyItem>();
-            tempbuyItem.Init(i + 1);
-            buyItemList.Add(tempbuyItem);
+            GameObject buyItemGo = Instantiate(buyItemPrefab);
+            buyItemGo.transform.SetParent(buyItemGridParent);
+            buyItemGo.transform.localScale = Vector2.one;
+            BuyItem buyItem = buyItemGo.GetComponent<BuyItem>();
+            buyItem.Init(i + 1);
+            buyItemList.Add(buyItem);
         }
 
         // The shop button appears only once a grade 6 or higher car has been merged; the same
